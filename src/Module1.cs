@@ -67,38 +67,41 @@ namespace GI
                         bData = Strings.Space(13);
 
                         iRetVal = SCAPI.ReadData(iOffset, iLen, iDataSize, ref bData, ref lSAMslot);
-                        myUtil.Str2Bin("A000000084060002", ref bAppletArray, ref lArraySize);
-
-                        iRetVal = SCAPI.SelectApplet(ref bAppletArray[0], lArraySize, ref lSAMslot);
-                        string scid;
-                        string sCSN;
-                        string sICCID;
-                        string sIMSI;
-                        string sphoneNore;
-                        scid = Strings.Space(16);
-                        sCSN = Strings.Space(20);
-                        sICCID = Strings.Space(20);
-                        sIMSI = Strings.Space(20);
-                        sphoneNore = Strings.Space(20);
-
-                        iRetVal = SCAPI.GetCardInfo(ref scid, ref sIMSI, ref sphoneNore, ref sCSN, ref sICCID, ref lSAMslot);
                         if ((iRetVal == 0))
                         {
-                            Console.WriteLine(scid);
-                            Console.WriteLine(bData);
-                            // Deleting first and then opening with append set to true replaces the
-                            // file on every successful run, rather than adding to an older one.
-                            if (System.IO.File.Exists("giout.txt"))
-                                System.IO.File.Delete("giout.txt");
-                            // false means no byte order mark is written, so the file starts with
-                            // the card ID itself.
-                            var Myencoding = new System.Text.UTF8Encoding(false);
-                            colWriter = Microsoft.VisualBasic.FileIO.FileSystem.OpenTextFileWriter("giout.txt", true, Myencoding);
-                            colWriter.WriteLine(scid);
-                            // Write rather than WriteLine, so the file ends without a trailing
-                            // newline.
-                            colWriter.Write(bData);
-                            colWriter.Close();
+                            myUtil.Str2Bin("A000000084060002", ref bAppletArray, ref lArraySize);
+
+                            iRetVal = SCAPI.SelectApplet(ref bAppletArray[0], lArraySize, ref lSAMslot);
+                            string scid;
+                            string sCSN;
+                            string sICCID;
+                            string sIMSI;
+                            string sphoneNore;
+                            scid = Strings.Space(16);
+                            sCSN = Strings.Space(20);
+                            sICCID = Strings.Space(20);
+                            sIMSI = Strings.Space(20);
+                            sphoneNore = Strings.Space(20);
+
+                            iRetVal = SCAPI.GetCardInfo(ref scid, ref sIMSI, ref sphoneNore, ref sCSN, ref sICCID, ref lSAMslot);
+                            if ((iRetVal == 0))
+                            {
+                                Console.WriteLine(scid);
+                                Console.WriteLine(bData);
+                                // Deleting first and then opening with append set to true replaces the
+                                // file on every successful run, rather than adding to an older one.
+                                if (System.IO.File.Exists("giout.txt"))
+                                    System.IO.File.Delete("giout.txt");
+                                // false means no byte order mark is written, so the file starts with
+                                // the card ID itself.
+                                var Myencoding = new System.Text.UTF8Encoding(false);
+                                colWriter = Microsoft.VisualBasic.FileIO.FileSystem.OpenTextFileWriter("giout.txt", true, Myencoding);
+                                colWriter.WriteLine(scid);
+                                // Write rather than WriteLine, so the file ends without a trailing
+                                // newline.
+                                colWriter.Write(bData);
+                                colWriter.Close();
+                            }
                         }
                     }
                 }

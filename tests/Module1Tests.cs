@@ -36,6 +36,7 @@ namespace GI
         [InlineData("reader=R\ncid=1\n", "R\n[-3] -99\n")]
         [InlineData("reader=R\napplet A000000084060002=\ncid=1\n", "R")]
         [InlineData("reader=R\napplet A000000054480001=0003\ncid=1\n", "R")]
+        [InlineData("reader=R\napplet A000000054480001=00\napplet A000000084060002=\ncid=1\n", "R")]
         public void FailureSavesNothing(string sCard, string sExpected)
         {
             Assert.Equal(sExpected.Replace("\n", Environment.NewLine), Run(sCard));
