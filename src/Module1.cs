@@ -29,7 +29,7 @@ namespace GI
                 lSAMslot = -99;
 
                 iRetVal = SCAPI.OpenReader(ref sReaderName, ref lSAMslot);
-                if ((iRetVal == 0))
+                if (iRetVal == 0)
                 {
                     iRetVal = 99;
                     lSAMslot = -99;
@@ -53,7 +53,7 @@ namespace GI
                     myUtil.Str2Bin("A000000054480001", ref bAppletArray, ref lArraySize);
 
                     iRetVal = SCAPI.SelectApplet(ref bAppletArray[0], lArraySize, ref lSAMslot);
-                    if ((iRetVal == 0))
+                    if (iRetVal == 0)
                     {
                         iRetVal = 99;
                         lSAMslot = -99;
@@ -67,7 +67,7 @@ namespace GI
                         bData = Strings.Space(13);
 
                         iRetVal = SCAPI.ReadData(iOffset, iLen, iDataSize, ref bData, ref lSAMslot);
-                        if ((iRetVal == 0))
+                        if (iRetVal == 0)
                         {
                             myUtil.Str2Bin("A000000084060002", ref bAppletArray, ref lArraySize);
 
@@ -84,7 +84,7 @@ namespace GI
                             sphoneNore = Strings.Space(20);
 
                             iRetVal = SCAPI.GetCardInfo(ref scid, ref sIMSI, ref sphoneNore, ref sCSN, ref sICCID, ref lSAMslot);
-                            if ((iRetVal == 0))
+                            if (iRetVal == 0)
                             {
                                 Console.WriteLine(scid);
                                 Console.WriteLine(bData);
