@@ -64,7 +64,7 @@ namespace GI
                         iOffset = 0;
                         iLen = 4;
                         iDataSize = 13;
-                        bData = Strings.Space(13);
+                        bData = Strings.Space(iDataSize);
 
                         iRetVal = SCAPI.ReadData(iOffset, iLen, iDataSize, ref bData, ref lSAMslot);
                         if (iRetVal == 0)
