@@ -76,14 +76,14 @@ namespace GI
                             string sCSN;
                             string sICCID;
                             string sIMSI;
-                            string sphoneNore;
+                            string sPhoneNo;
                             scid = Strings.Space(16);
                             sCSN = Strings.Space(20);
                             sICCID = Strings.Space(20);
                             sIMSI = Strings.Space(20);
-                            sphoneNore = Strings.Space(20);
+                            sPhoneNo = Strings.Space(20);
 
-                            iRetVal = SCAPI.GetCardInfo(ref scid, ref sIMSI, ref sphoneNore, ref sCSN, ref sICCID, ref lSAMslot);
+                            iRetVal = SCAPI.GetCardInfo(ref scid, ref sIMSI, ref sPhoneNo, ref sCSN, ref sICCID, ref lSAMslot);
                             if (iRetVal == 0)
                             {
                                 Console.WriteLine(scid);

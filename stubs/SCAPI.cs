@@ -77,7 +77,7 @@ namespace GI
             return 0;
         }
 
-        public static int GetCardInfo(ref string scid, ref string sIMSI, ref string sphoneNore, ref string sCSN, ref string sICCID, ref int lSAMslot)
+        public static int GetCardInfo(ref string scid, ref string sIMSI, ref string sPhoneNo, ref string sCSN, ref string sICCID, ref int lSAMslot)
         {
             if (sApplet == null)
                 return -5;
@@ -86,7 +86,7 @@ namespace GI
                 return -7;
             scid = sCid;
             sIMSI = colCard.GetValueOrDefault("imsi", "");
-            sphoneNore = colCard.GetValueOrDefault("phone", "");
+            sPhoneNo = colCard.GetValueOrDefault("phone", "");
             sCSN = colCard.GetValueOrDefault("csn", "");
             sICCID = colCard.GetValueOrDefault("iccid", "");
             return 0;
